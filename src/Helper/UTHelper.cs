@@ -1,0 +1,9 @@
+namespace Fulcrum.Utilities.Helper {
+	/// <summary>
+	/// Has no members beyond a default constructor.
+	/// </summary>
+	public class UTHelper {
+		public UTHelper() {
+		}
+	}
+}
