@@ -57,10 +57,10 @@ namespace Fulcrum.Utilities {
         private object _second;
         private bool _compareSerializableFieldsOnly;
         /// <summary>
-        /// Every reference-type object entered, from both sides; lookups are linear, so large
-        /// graphs cost quadratic time.
+        /// Every pair of reference-type objects entered, first against second; lookups are linear,
+        /// so large graphs cost quadratic time.
         /// </summary>
-        private ICollection<object> _objectsAlreadyCompared = new List<object>();
+        private ICollection<KeyValuePair<object, object>> _objectsAlreadyCompared = new List<KeyValuePair<object, object>>();
         private Dictionary<string, int> _objectTypesCompared = new Dictionary<string, int>();
         /// <summary>
         /// Null value caches "does not implement IEquatable&lt;T&gt;" so the interface scan runs
@@ -174,17 +174,15 @@ namespace Fulcrum.Utilities {
                 return first.Equals(second);
             }
 
-            // Cycle guard: an object already entered on either side counts as equal, so the walk
-            // ends. This also makes a repeated shared reference count as equal without a second
-            // comparison.
-            if (this._objectsAlreadyCompared.Contains(first, ObjectComparer.referenceEqualityComparer) ||
-                this._objectsAlreadyCompared.Contains(second, ObjectComparer.referenceEqualityComparer)) {
+            // Cycle guard: a pair already entered, the same first against the same second, counts
+            // as equal, so the walk ends; an object met again against another partner is compared.
+            if (this._objectsAlreadyCompared.Any(pair => ObjectComparer.referenceEqualityComparer.Equals(pair.Key, first) &&
+                ObjectComparer.referenceEqualityComparer.Equals(pair.Value, second))) {
                 return true;
             }
 
-            // Marked before recursing so a back reference inside first or second stops here.
-            this._objectsAlreadyCompared.Add(first);
-            this._objectsAlreadyCompared.Add(second);
+            // Marked before recursing so a back reference to the same pair stops here.
+            this._objectsAlreadyCompared.Add(new KeyValuePair<object, object>(first, second));
 
             if (first is Array) {
                 return this.CompareArrays(first as Array, second as Array);
@@ -259,10 +257,10 @@ namespace Fulcrum.Utilities {
             }
 
             // Starting the last rank at -1 lets the first GetNextIndex call land on all zeros. An
-            // empty array wraps at once and compares equal.
+            // empty array of any rank skips the loop and compares equal.
             indexAtEachRank[indexAtEachRank.Count - 1] = -1;
 
-            while (ObjectComparer.GetNextIndex(indexAtEachRank, lengthsAtEachRanksOfFirst)) {
+            while (first.Length > 0 && ObjectComparer.GetNextIndex(indexAtEachRank, lengthsAtEachRanksOfFirst)) {
                 // GetValue with long[] works for any rank and lower bound of zero.
                 var firstArrayValueByIndexes = first.GetValue(indexAtEachRank.ToArray());
                 var secondArrayValueByIndexes = second.GetValue(indexAtEachRank.ToArray());

@@ -77,6 +77,12 @@ namespace Fulcrum.Utilities.Tests {
         }
 
         [Fact]
+        public void EmptyArraysOfAnyRankAreEqual() {
+            Assert.True(ObjectComparer.AreObjectsEqual(new int[0, 3], new int[0, 3], false));
+            Assert.False(ObjectComparer.AreObjectsEqual(new int[0, 3], new int[3, 0], false));
+        }
+
+        [Fact]
         public void EnumerablesOfDifferentLengthAreNotEqual() {
             Assert.False(ObjectComparer.AreObjectsEqual(new List<int> { 1, 2 }, new List<int> { 1, 2, 3 }, false));
         }
@@ -88,6 +94,14 @@ namespace Fulcrum.Utilities.Tests {
             var second = new Node { Value = 1 };
             second.Next = second;
             Assert.True(ObjectComparer.AreObjectsEqual(first, second, false));
+        }
+
+        [Fact]
+        public void RepeatedReferenceIsComparedAgainstEachPartner() {
+            var a = new Node { Value = 1 };
+            var b = new Node { Value = 2 };
+            Assert.False(ObjectComparer.AreObjectsEqual(new[] { a, a }, new[] { a, b }, false));
+            Assert.False(ObjectComparer.AreObjectsEqual(new List<Node> { a, a }, new List<Node> { a, b }, false));
         }
     }
 }
