@@ -9,12 +9,12 @@ namespace Fulcrum.Utilities.Helper {
 
 		/// <summary>
 		/// Walks the type chain up to but not including object, gathering instance fields of every
-		/// level. Interfaces have a null BaseType and would fail.
+		/// level. Interfaces have a null BaseType and give an empty list.
 		/// </summary>
 		public static IEnumerable<FieldInfo> GetFieldInfos(Type objectType, bool serializableFieldsOnly, bool removeEventsAndDelegates) {
 			List<FieldInfo> fieldInfos = new List<FieldInfo>();
-			while (!typeof(object).Equals(objectType)) {
-				fieldInfos.AddRange(objectType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance));
+			while (objectType != null && !typeof(object).Equals(objectType)) {
+				fieldInfos.AddRange(objectType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly));
 				objectType = objectType.BaseType;
 			}
 			List<FieldInfo> toBeRemoved = new List<FieldInfo>();
@@ -25,8 +25,8 @@ namespace Fulcrum.Utilities.Helper {
 			}
 
 			if (removeEventsAndDelegates) {
-				// IsSubclassOf leaves out a field typed exactly as Delegate.
-				toBeRemoved.AddRange(fieldInfos.Where((fi) => fi.FieldType.IsSubclassOf(typeof(Delegate))));
+				// Fields typed Delegate or MulticastDelegate are removed as well.
+				toBeRemoved.AddRange(fieldInfos.Where((fi) => typeof(Delegate).IsAssignableFrom(fi.FieldType)));
 			}
 
 			// Removing by value; a field listed under both filters is removed once then no longer
@@ -35,9 +35,8 @@ namespace Fulcrum.Utilities.Helper {
 				fieldInfos.Remove(fieldInfo);
 			}
 
-			// Distinct drops duplicate FieldInfo entries that equal each other across hierarchy
-			// levels.
-			return fieldInfos.Distinct();
+			// Each level lists only its own fields, so every field is listed once.
+			return fieldInfos;
 		}
 
 		public static object GetFieldValue(object container, string fieldName) {
@@ -47,9 +46,12 @@ namespace Fulcrum.Utilities.Helper {
 			if (string.IsNullOrEmpty(fieldName)) {
 				throw new ArgumentException("fieldName has to have a value");
 			}
-			// Only the runtime type's own fields are searched, so private fields declared on a
-			// base class are not found by name.
-			FieldInfo fieldInfo = container.GetType().GetField(fieldName, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static);
+			// The runtime type is searched first, then its base types, so private fields declared on a
+			// base class are found by name.
+			FieldInfo fieldInfo = null;
+			for (Type type = container.GetType(); fieldInfo == null && type != null; type = type.BaseType) {
+				fieldInfo = type.GetField(fieldName, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public | BindingFlags.Static);
+			}
 			if (fieldInfo == null) {
 				throw new ArgumentException("Field is not found!"); 
 			}

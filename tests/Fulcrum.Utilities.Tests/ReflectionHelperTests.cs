@@ -5,7 +5,11 @@ namespace Fulcrum.Utilities.Tests {
     using Xunit;
 
     public class ReflectionHelperTests {
+        private interface ISomeInterface {
+        }
+
         private class Base {
+            protected int P;
             private int hidden = 4;
             [NonSerialized] private int cache;
         }
@@ -13,6 +17,7 @@ namespace Fulcrum.Utilities.Tests {
         private class Derived : Base {
             public int D = 3;
             public Action Act;
+            public Delegate Del;
         }
 
         private static string Names(bool serializableFieldsOnly, bool removeEventsAndDelegates) {
@@ -22,14 +27,16 @@ namespace Fulcrum.Utilities.Tests {
 
         [Fact]
         public void ListsFieldsOverBaseTypesWithEachFilter() {
-            Assert.Equal("Act,cache,D,hidden", Names(false, false));
-            Assert.Equal("Act,D,hidden", Names(true, false));
-            Assert.Equal("cache,D,hidden", Names(false, true));
+            Assert.Equal("Act,cache,D,Del,hidden,P", Names(false, false));
+            Assert.Equal("Act,D,Del,hidden,P", Names(true, false));
+            Assert.Equal("cache,D,hidden,P", Names(false, true));
+            Assert.Empty(ReflectionHelper.GetFieldInfos(typeof(ISomeInterface), false, false));
         }
 
         [Fact]
         public void ReadsFieldValueByName() {
             Assert.Equal(3, ReflectionHelper.GetFieldValue(new Derived(), "D"));
+            Assert.Equal(4, ReflectionHelper.GetFieldValue(new Derived(), "hidden"));
         }
 
         [Fact]
