@@ -27,16 +27,16 @@ namespace Fulcrum.Utilities.Tests {
             }
         }
 
-        private static Node Chain(int lastValue, string lastTag) {
-            var last = new Node { Value = lastValue };
+        private static Node Chain(string lastTag) {
+            var last = new Node { Value = 3 };
             last.Tags.Add(lastTag);
             return new Node { Value = 1, Next = new Node { Value = 2, Next = last } };
         }
 
         [Fact]
         public void ComparesObjectGraphsByValue() {
-            Assert.True(ObjectComparer.AreObjectsEqual(Chain(3, "x"), Chain(3, "x"), false));
-            Assert.False(ObjectComparer.AreObjectsEqual(Chain(3, "x"), Chain(3, "y"), false));
+            Assert.True(ObjectComparer.AreObjectsEqual(Chain("x"), Chain("x"), false));
+            Assert.False(ObjectComparer.AreObjectsEqual(Chain("x"), Chain("y"), false));
         }
 
         [Fact]
