@@ -155,7 +155,7 @@ namespace Fulcrum.Utilities {
             }
 
             //Increasing counter for amount of objects compared by types
-            this._objectTypesCompared[first.GetType().FullName] = ++this._objectTypesCompared[first.GetType().FullName];
+            this._objectTypesCompared[first.GetType().FullName]++;
 
             var primitiveComparison = ComparePrimitiveTypes(first, second);
             if (primitiveComparison != null) {
