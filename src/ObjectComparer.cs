@@ -105,11 +105,11 @@ namespace Fulcrum.Utilities {
         /// </summary>
         private static bool GetNextIndex(IList<long> indexAtEachRank, IList<long> lengthsAtEachRank) {
             for (int i = indexAtEachRank.Count - 1; i >= 0; i--) {
-                var temp = indexAtEachRank[i] + 1;
-                if (temp >= lengthsAtEachRank[i]) {
+                var nextIndex = indexAtEachRank[i] + 1;
+                if (nextIndex >= lengthsAtEachRank[i]) {
                     indexAtEachRank[i] = 0;
                 } else {
-                    indexAtEachRank[i] = temp;
+                    indexAtEachRank[i] = nextIndex;
                     return true;
                 }
             }
